@@ -1,0 +1,15 @@
+using UnityEngine;
+
+/// <summary>
+/// Visibility callbacks are left empty here.
+/// </summary>
+public class LevelEventHandler : MonoBehaviour {
+
+    void OnBecameVisible()
+    {
+    }
+
+    void OnBecameInvisible()
+    {
+    }
+}
