@@ -1,0 +1,8 @@
+public enum eAttackResult {
+  Invalid,
+  Knockback,
+  GuardGood,
+  GuardPerfect,
+  HitGood,
+  HitPerfect,
+}
