@@ -211,10 +211,11 @@ public class JobTests {
   [Fact]
   public void WavesComeByTimeAndByDeaths() {
     Play(Started);
-    Assert.True(Number(Program.Run("wait 60"), @"Goblin x ([\d.]+)") < 17f);
+    // Accel 2 up to speed 3: 2.25 units in the first 1.5 s, then 3 a second.
+    Assert.InRange(Number(Program.Run("wait 90"), @"Goblin x ([\d.]+)"), 13f, 13.5f);
 
     // Wave 1 is timed; wave 2 brings one Skeleton, its unknown monster skipped.
-    string status = Program.Run("wait 100");
+    string status = Program.Run("wait 70");
     Assert.Matches(@"enemies Goblin x [\d.]+ hp 20, Skeleton x [\d.]+ hp 30 \|", status);
 
     Program.Run("hit Enemy");
