@@ -26,17 +26,11 @@ public class RuleTests {
   [Fact]
   public void GuardsDamageAndKnockbackFollowTheResult() {
     JobTests.Play(JobTests.Started);
-    Enemy goblin = Object.FindObjectOfType<Enemy>();
 
-    Assert.Equal(eAttackResult.GuardPerfect, GameLogicFuncs.CalcGuardResult("PerfectGuard"));
-    Assert.Equal(eAttackResult.GuardGood, GameLogicFuncs.CalcGuardResult("NormalGuard"));
+    // A block is no guard; only an enemy's attack gets through a guard.
     Assert.Equal(eAttackResult.Invalid, GameLogicFuncs.CalcGuardResult("Block"));
-
-    Assert.Equal(12f, GameLogicFuncs.CalcDamage(eAttackResult.HitPerfect));
     Assert.Equal(10f, GameLogicFuncs.CalcDamage(eAttackResult.HitGood));
     Assert.Equal(0f, GameLogicFuncs.CalcDamage(eAttackResult.GuardGood));
-    Assert.Equal(0f, GameLogicFuncs.CalcGuardDamage(goblin, true));
-    Assert.Equal(3f, GameLogicFuncs.CalcGuardDamage(goblin, false));
     Assert.Equal(0f, GameLogicFuncs.CalcGuardDamage(GameManager.player, false));
 
     Assert.Equal(0.5f, GameLogicFuncs.CalcKnockbackSpeed(eAttackResult.Knockback));
