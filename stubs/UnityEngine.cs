@@ -474,7 +474,7 @@ namespace UnityEngine {
     }
 
     internal static void Wake(GameObject g) {
-      if (loaded && objects.Contains(g) && g.activeInHierarchy) {
+      if (loaded && g.activeInHierarchy) {
         Activate(g, true);
       }
     }
