@@ -48,9 +48,8 @@ public class MonsterSpawnManager :
       orders = orderData.Orders.Select(p => p.ID).ToArray();
     }
 
-    // Runs after the null checks above, so a missing spawns or orders file throws here.
-    Debug.Log(spawnData.ToString());
-    Debug.Log(orderData.ToString());
+    Debug.Log(spawnData?.ToString());
+    Debug.Log(orderData?.ToString());
   }
 
   private void Update() {
@@ -105,15 +104,19 @@ public class MonsterSpawnManager :
     ++index;
     // Past the last order the sequence ends; current is null and nothing more spawns until
     // StartSpawn.
-    if (index >= orders.Length) {
+    if (orders == null || index >= orders.Length) {
       current = null;
       return;
     }
 
     int id = orders[index];
-    // An id missing from spawns.xml yields null, which Spawn skips, so that wave is silently
-    // passed over.
+    // An id missing from spawns.xml yields null, so that wave is silently passed over.
     current = this[id];
+    if (current == null) {
+      Next();
+      return;
+    }
+
     Spawn();
   }
 
@@ -138,6 +141,11 @@ public class MonsterSpawnManager :
     }
     else {
       duration = null;
+    }
+
+    // A wave without a timer that spawned nothing has no death to wait for.
+    if (duration == null && instances.Count == 0) {
+      Next();
     }
   }
 

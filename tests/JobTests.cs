@@ -214,7 +214,8 @@ public class JobTests {
     // Accel 2 up to speed 3: 2.25 units in the first 1.5 s, then 3 a second.
     Assert.InRange(Number(Program.Run("wait 90"), @"Goblin x ([\d.]+)"), 13f, 13.5f);
 
-    // Wave 1 is timed; wave 2 brings one Skeleton, its unknown monster skipped.
+    // Wave 1 is timed; the order that spawns.xml lacks is skipped; wave 2 brings one Skeleton,
+    // its unknown monster skipped.
     string status = Program.Run("wait 70");
     Assert.Matches(@"enemies Goblin x [\d.]+ hp 20, Skeleton x [\d.]+ hp 30 \|", status);
 
@@ -227,7 +228,7 @@ public class JobTests {
     status = Program.Run("hit Enemy");
     Assert.Equal("enemies Goblin x 20.00 hp 20, Goblin x 22.00 hp 20", Part(status, "enemies"));
 
-    // Wave 3's time runs out onto an order that spawns.xml lacks, then the orders end.
+    // Wave 3's time runs out onto the end of the orders.
     Assert.Equal(2, Part(Program.Run("wait 100"), "enemies").Split(',').Length);
     for (int i = 0; i < 4; i++) {
       status = Program.Run("hit Enemy");
