@@ -58,8 +58,8 @@ public class Enemy : Character {
       "Prefabs/Parts/Throws/Throw_Knife_01",
     };
 
-    // The upper bound is exclusive, so this picks 0, 1 or 2, matching the three names.
-    int index = UnityEngine.Random.Range(0, 3);
+    // The upper bound is exclusive, so this picks one of the names.
+    int index = UnityEngine.Random.Range(0, names.Length);
 
     GameObject prefab = UnityEngine.Resources.Load(names[index],
         typeof(GameObject)) as GameObject;

@@ -17,7 +17,7 @@ public class UIGamePanel : UIPanelEventHandler {
         Character player = GameManager.player;
 
         // Clamped to the 0 to 1 range that the slider uses.
-        hp.sliderValue = Mathf.Clamp01((float)(player.curHP / player.maxHP));
+        hp.sliderValue = Mathf.Clamp01(player.curHP / player.maxHP);
     }
 
     public override void OnScoreChange(int score) {
