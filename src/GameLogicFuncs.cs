@@ -52,10 +52,8 @@ public static class GameLogicFuncs {
     }
 
     // 적의 공격력이랑 동일하다 치고 방어력의 60프로를 감소
-    var damage = CalcDamage(hitter);
-
     // A normal guard lets 60% through, e.g. attack 10 costs 6.
-    return damage * 0.6f;
+    return CalcDamage(hitter) * 0.6f;
   }
 
   /// <summary>
@@ -67,9 +65,7 @@ public static class GameLogicFuncs {
     }
 
     // 적의 공격력이랑 동일하다 치고 방어력의 60프로를 감소
-    var damage = CalcDamage(weapon.owner);
-
-    return damage * 0.6f;
+    return CalcDamage(weapon.owner) * 0.6f;
   }
 
   /// <summary>
@@ -146,9 +142,8 @@ public static class GameLogicFuncs {
       return eAttackResult.Knockback;
     }
 
-    float animTime = player.animTime;
     // The result depends on how far the current animation has played.
-    return attack.CheckHit(animTime);
+    return attack.CheckHit(player.animTime);
   }
 
   /// <summary>

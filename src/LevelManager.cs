@@ -120,8 +120,7 @@ public class LevelManager : MonoSingleton<LevelManager> {
         float p = 0;
 
         if(prev != null && prev.Value != null) {
-            LevelObject lo = prev.Value.GetComponent<LevelObject>();
-            p = lo.end;
+            p = prev.Value.GetComponent<LevelObject>().end;
         }
 
         Spawn(p, go);
@@ -137,10 +136,7 @@ public class LevelManager : MonoSingleton<LevelManager> {
             return;
         }
 
-        string name = "Ground";
-        Transform t = pool.prefabs[name];
-
-        Transform clone = pool.Spawn(t, spawningPoint.position, spawningPoint.rotation);
+        Transform clone = pool.Spawn(pool.prefabs["Ground"], spawningPoint.position, spawningPoint.rotation);
 
         if(clone == null) {
             Debug.Log("Failed to spawn ");
@@ -178,9 +174,7 @@ public class LevelManager : MonoSingleton<LevelManager> {
         HutongGames.PlayMaker.FsmGameObject end = null;
 
         //remove first
-        HutongGames.PlayMaker.FsmGameObject r = levels[(int)eLevelState.levelRemove];
-
-        Despawn(r);
+        Despawn(levels[(int)eLevelState.levelRemove]);
 
         for(int i = 1 ; i < levelCount ; i++) {
             if(levels[i-1] == null || levels[i] == null) {
@@ -195,8 +189,7 @@ public class LevelManager : MonoSingleton<LevelManager> {
         // The last slot still holds the old next segment here, so the new segment starts at its
         // end.
         if(end != null && end.Value != null) {
-            LevelObject lo = end.Value.GetComponent<LevelObject>();
-            Spawn(lo.end, end);
+            Spawn(end.Value.GetComponent<LevelObject>().end, end);
         }
     }
     #endregion

@@ -157,8 +157,7 @@ public class MonsterSpawnManager :
       return;
     }
 
-    var prefabName = data.prefabName;
-    var prefab = pool.prefabs[prefabName];
+    var prefab = pool.prefabs[data.prefabName];
 
     var instance = pool.Spawn(prefab,
         GameManager.instance.spawningPoint.position,

@@ -46,15 +46,9 @@ public class SequenceManager : MonoSingleton<SequenceManager> {
     /// pool is skipped.
     /// </summary>
     public void OnHit(eAttackResult result) {
-        {
-            string name = string.Format("Result_{0}", result.ToString());
-            Spawn(name, GameManager.player.transform);
-        }
+        Spawn(string.Format("Result_{0}", result.ToString()), GameManager.player.transform);
 
-        {
-            string name = result.ToString();
-            Spawn(name, GameManager.player.transform);
-        }
+        Spawn(result.ToString(), GameManager.player.transform);
     }
 
     void Spawn(string prefabName, Transform parent) {
@@ -96,9 +90,7 @@ public class SequenceManager : MonoSingleton<SequenceManager> {
     }
 
     public void OnBlock(bool perfect) {
-        string name = string.Format("{0}_Block", (perfect ? "Perfect" : "Normal"));
-
-        Spawn(name, GameManager.player.transform);
+        Spawn(string.Format("{0}_Block", (perfect ? "Perfect" : "Normal")), GameManager.player.transform);
     }
 
     public void OnAttack() {
