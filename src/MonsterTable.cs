@@ -7,13 +7,13 @@ using UnityEngine;
 /// </summary>
 public class MonsterTable : MonoSingleton<MonsterTable> {
   protected MonsterContainer container = null;
-  protected Dictionary<int, MonsterData> ids = null;
+  protected Dictionary<int, MonsterData> monstersByID = null;
 
   public MonsterData this[int id] {
     get {
       // Returns null for an unknown ID or before loading, so callers skip that monster.
-      return ids != null && ids.ContainsKey(id) ?
-        ids[id] : null;
+      return monstersByID != null && monstersByID.ContainsKey(id) ?
+        monstersByID[id] : null;
     }
   }
 
@@ -29,7 +29,7 @@ public class MonsterTable : MonoSingleton<MonsterTable> {
   public void Load(string path) {
     container = MonsterContainer.Load(path);
     // Null entries are dropped; a duplicate ID throws from ToDictionary.
-    ids = container.Monsters.
+    monstersByID = container.Monsters.
       Where(p => p != null).
       ToDictionary(
           m => m.ID,
